@@ -179,12 +179,11 @@ public class GameChallenge : MonoBehaviour {
 		Global.getInstace.Level ++;
 		
 		int Level = GetRelativeLevel();
-		// Piece kinds grow every LEVEL_CFG levels but are capped by the prefab count; values run
-		// from 0 to PUMPKIN_NUMBER inclusive, so pumpkin must hold at least PUMPKIN_NUMBER+1
-		// prefabs.
+		// Piece kinds grow every LEVEL_CFG levels; values run from 0 to PUMPKIN_NUMBER inclusive,
+		// so it is capped at the last prefab index.
 		PUMPKIN_NUMBER = 3 + Global.getInstace.Level/LEVEL_CFG;
-		if (PUMPKIN_NUMBER > pumpkin.Length) 
-			PUMPKIN_NUMBER = pumpkin.Length;
+		if (PUMPKIN_NUMBER > pumpkin.Length - 1) 
+			PUMPKIN_NUMBER = pumpkin.Length - 1;
 		
 		txtScore.text = "score: " + Global.getInstace.ChanllengeScore.ToString() +" level: " + Global.getInstace.Level.ToString() + "      best:"+Global.getInstace.getHighChanllengeScore() .ToString() + " by "+ Global.getInstace.getHighChanllengeScoreName().ToString() ;
 		ObjScale = new Vector3(ScaleLevel[Level],ScaleLevel[Level],ScaleLevel[Level]);

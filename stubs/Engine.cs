@@ -78,8 +78,7 @@ namespace UnityEngine {
 				}
 			if (Input.down) {
 				RaycastHit hit;
-				Camera cam = Camera.main;
-				pressed = cam != null && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit) ? hit.transform.gameObject : null;
+				pressed = Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit) ? hit.transform.gameObject : null;
 				if (pressed != null) Send(pressed, "OnMouseDown");
 			}
 			if (Input.up && pressed != null) {

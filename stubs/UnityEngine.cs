@@ -121,14 +121,15 @@ namespace UnityEngine {
 	public class Collider : Component {
 		public bool enabled = true;
 		public Vector3 size = new Vector3(1, 1, 1);
-		internal float Half(int axis) {
-			Vector3 s = transform.localScale;
-			return axis == 0 ? size.x * s.x / 2 : axis == 1 ? size.y * s.y / 2 : size.z * s.z / 2;
+		internal Vector3 Extents {
+			get {
+				Vector3 s = transform.localScale;
+				return new Vector3(size.x * s.x / 2, size.y * s.y / 2, size.z * s.z / 2);
+			}
 		}
 		internal bool Overlaps(Collider other) {
-			Vector3 a = transform.position, b = other.transform.position;
-			return Math.Abs(a.x - b.x) < Half(0) + other.Half(0) && Math.Abs(a.y - b.y) < Half(1) + other.Half(1)
-				&& Math.Abs(a.z - b.z) < Half(2) + other.Half(2);
+			Vector3 a = transform.position, b = other.transform.position, e = Extents, f = other.Extents;
+			return Math.Abs(a.x - b.x) < e.x + f.x && Math.Abs(a.y - b.y) < e.y + f.y && Math.Abs(a.z - b.z) < e.z + f.z;
 		}
 	}
 
@@ -198,9 +199,9 @@ namespace UnityEngine {
 			hit = new RaycastHit();
 			float nearest = float.MaxValue;
 			foreach (Collider c in Engine.Colliders()) {
-				Vector3 p = c.transform.position;
-				float front = p.z - c.Half(2);
-				if (Math.Abs(p.x - ray.origin.x) < c.Half(0) && Math.Abs(p.y - ray.origin.y) < c.Half(1) && front >= ray.origin.z && front < nearest) {
+				Vector3 p = c.transform.position, e = c.Extents;
+				float front = p.z - e.z;
+				if (Math.Abs(p.x - ray.origin.x) < e.x && Math.Abs(p.y - ray.origin.y) < e.y && front >= ray.origin.z && front < nearest) {
 					nearest = front;
 					hit.transform = c.transform;
 				}

@@ -31,7 +31,7 @@ namespace UnityEngine {
 
 		static List<MonoBehaviour> Behaviours() {
 			List<MonoBehaviour> list = new List<MonoBehaviour>();
-			foreach (GameObject go in objects.ToArray())
+			foreach (GameObject go in objects)
 				foreach (Component c in go.components) if (c is MonoBehaviour) list.Add((MonoBehaviour)c);
 			return list;
 		}
@@ -55,7 +55,7 @@ namespace UnityEngine {
 		}
 
 		static void Send(GameObject target, string message, params object[] args) {
-			foreach (Component c in target.components.ToArray()) if (c is MonoBehaviour) Send(c, message, args);
+			foreach (Component c in target.components) if (c is MonoBehaviour) Send(c, message, args);
 		}
 
 		/// <summary>Runs a coroutine up to its next yield; a WaitForSeconds holds it until that time.</summary>

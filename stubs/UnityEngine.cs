@@ -173,8 +173,10 @@ namespace UnityEngine {
 		public float orthographicSize = 5;
 		public static Camera main {
 			get {
-				foreach (GameObject go in Engine.objects)
-					if (go.GetComponent(typeof(Camera)) != null) return (Camera)go.GetComponent(typeof(Camera));
+				foreach (GameObject go in Engine.objects) {
+					Camera cam = (Camera)go.GetComponent(typeof(Camera));
+					if (cam != null) return cam;
+				}
 				return null;
 			}
 		}

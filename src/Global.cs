@@ -26,14 +26,19 @@ public class Global
 	string highChanllengeScoreName = string.Empty;
 	Interstitial interstitial;
 
-	public void setHighScore(int score, string name) { setHighChanllengeScore(score, name); }
+	/// <summary>Stores the normal mode's record under the keys StartScene reads back.</summary>
+	public void setHighScore(int score, string name) { Store("BEST SCORE", "BEST PLAYER NAME", score, name); }
 
-	/// <summary>Keeps the record and its holder, and stores them under the keys StartScene reads back.</summary>
+	/// <summary>Keeps the challenge record and its holder, and stores them under the keys StartScene reads back.</summary>
 	public void setHighChanllengeScore(int score, string name) {
 		highChanllengeScore = score;
 		highChanllengeScoreName = name;
-		PlayerPrefs.SetInt("BEST SCORE", score);
-		PlayerPrefs.SetString("BEST PLAYER NAME", name);
+		Store("BEST CHALLENGE SCORE", "BEST CHALLENGE PLAYER NAME", score, name);
+	}
+
+	static void Store(string scoreKey, string nameKey, int score, string name) {
+		PlayerPrefs.SetInt(scoreKey, score);
+		PlayerPrefs.SetString(nameKey, name);
 		PlayerPrefs.Save();
 	}
 

@@ -119,8 +119,8 @@ public class StartScene : MonoBehaviour
 		bestPlayer=PlayerPrefs.GetString("BEST PLAYER NAME");
 		Global.getInstace.setHighScore(best,bestPlayer);
 		
-		best=PlayerPrefs.GetInt("BEST SCORE");
-		bestPlayer=PlayerPrefs.GetString("BEST PLAYER NAME");
+		best=PlayerPrefs.GetInt("BEST CHALLENGE SCORE");
+		bestPlayer=PlayerPrefs.GetString("BEST CHALLENGE PLAYER NAME");
 		Global.getInstace.setHighChanllengeScore(best,bestPlayer);
 		
 		Global.getInstace.CreateBanner();

@@ -44,8 +44,8 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void TitleStartShowsTheBannerAndHandsTheStoredRecordToGlobal() {
-		File.WriteAllLines(prefs, new string[] { "BEST SCORE\t120", "BEST PLAYER NAME\tAnn" });
+	public void TitleStartShowsTheBannerAndHandsTheStoredChallengeRecordToGlobal() {
+		File.WriteAllLines(prefs, new string[] { "BEST SCORE\t500", "BEST PLAYER NAME\tBob", "BEST CHALLENGE SCORE\t120", "BEST CHALLENGE PLAYER NAME\tAnn" });
 		Assert.Contains("[ad] banner shown", Play(1));
 		Assert.Equal(120, Global.getHighChanllengeScore());
 		Assert.Equal("Ann", Global.getHighChanllengeScoreName());

@@ -611,12 +611,15 @@ public class GameChallenge : MonoBehaviour {
 		Global.getInstace.Level = -1;
 		PUMPKIN_NUMBER = 3;
 		// A record score opens the name prompt in OnGUI, which then leaves or restarts; otherwise
-		// this leaves or restarts right away.
+		// the score is cleared and this leaves or restarts right away.
 		if (Global.getInstace.ChanllengeScore > Global.getInstace.getHighChanllengeScore()) {
 			isAskingForUserName = true;
 		} 
-		else if (isExit) ExitAction();
-		else Application.LoadLevel("GameChallenge");
+		else {
+			Global.getInstace.ChanllengeScore = 0;
+			if (isExit) ExitAction();
+			else Application.LoadLevel("GameChallenge");
+		}
 	}
 	
 	private void ExitAction() {

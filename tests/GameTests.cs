@@ -158,10 +158,12 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void WithoutARecordTheChallengeStartsAgainAfterTheInterstitial() {
-		string shown = Play(6, "tap btnChallenge", "move", "move", "move", "move", "move");
+	public void WithoutARecordTheChallengeStartsAgainAfterTheInterstitialWithTheScoreCleared() {
+		File.WriteAllLines(prefs, new string[] { "BEST CHALLENGE SCORE\t500", "BEST CHALLENGE PLAYER NAME\tAnn" });
+		string shown = Play(19, "tap btnChallenge", "move", "move", "move");
 		Assert.Matches(@"\[sound\] acFail\s+\[scene\] GameChallenge\s+\[ad\] interstitial shown", shown);
 		Assert.Equal(0, Global.Level);
+		Assert.Equal(0, Global.ChanllengeScore);
 	}
 
 	[Fact]

@@ -638,7 +638,8 @@ public class GameChallenge : MonoBehaviour {
 	
 	void OnGUI(){
 		
-		if (Input.GetKeyUp("escape")){
+		// OnGUI runs several times in a frame, so the key starts the exit once.
+		if (Input.GetKeyUp("escape") && !isExit){
 			isExit = true;
 			StartCoroutine(GameOverAction());
 		}

@@ -177,6 +177,12 @@ public class GameChallenge : MonoBehaviour {
 		// Level is raised on every scene load, so it starts at -1 after game over to land on level
 		// 0 here.
 		Global.getInstace.Level ++;
+		// Only a level-up loads this scene with a level above 0, so its sound plays here and not on
+		// the scene being unloaded.
+		if (Global.getInstace.Level > 0) {
+			auEffect.clip = acNextLevel;
+			auEffect.Play();
+		}
 		
 		int Level = GetRelativeLevel();
 		// Piece kinds grow every LEVEL_CFG levels; values run from 0 to PUMPKIN_NUMBER inclusive,
@@ -408,12 +414,9 @@ public class GameChallenge : MonoBehaviour {
 		// 400 before the scene reloads and Start raises the level again.
 		if (Global.getInstace.ChanllengeScore > NEXT_LEVEL_REACH*(Global.getInstace.Level+1))
 		{
-			// Loading the same scene again runs Start, which raises the level and resets the
-			// board; the score stays in Global.
+			// Loading the same scene again runs Start, which raises the level, plays the level-up
+			// sound and resets the board; the score stays in Global.
 			Application.LoadLevel("GameChallenge");
-			
-			auEffect.clip = acNextLevel;
-			auEffect.Play();	  
 		}
 		else
 		if (isGameOver() ){

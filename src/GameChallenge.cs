@@ -49,7 +49,7 @@ public class GameChallenge : MonoBehaviour {
 		public int y;
 	}
 	
-	List<DelElem> l1 = new List<DelElem>();
+	List<DelElem> matchGroup = new List<DelElem>();
 	
 	public float Font2ScreenRatio1 = 0.07f;
 	public float Font2ScreenRatio2 = 0.15f;
@@ -501,20 +501,20 @@ public class GameChallenge : MonoBehaviour {
 					DelElem de = new DelElem();
 					de.x = i;
 					de.y = j;
-					l1.Add(de);				
-					// Each check skips the direction it came from and any cell already in l1, so
+					matchGroup.Add(de);				
+					// Each check skips the direction it came from and any cell already in matchGroup, so
 					// the flood fill ends.
 					LeftCheck(i,j-1,val);
 					TopCheck(i-1,j,val);
 					RightCheck(i,j+1,val);
 					DownCheck(i+1,j,val);
 					// A group of n touching pieces of one kind scores n squared; 4 pieces give 16.
-					if (l1.Count>= 3){
-						Global.getInstace.ChanllengeScore +=l1.Count*l1.Count;
-						foreach (DelElem de1 in l1){
+					if (matchGroup.Count>= 3){
+						Global.getInstace.ChanllengeScore +=matchGroup.Count*matchGroup.Count;
+						foreach (DelElem de1 in matchGroup){
 							board[de1.x,de1.y].isToBeDelete = true;
 						}
-						l1.Clear();
+						matchGroup.Clear();
 						DeleteMarkedElement();
 						
 						auEffect.clip = acDelete;
@@ -526,7 +526,7 @@ public class GameChallenge : MonoBehaviour {
 						break;					
 					}
 					else{
-						l1.Clear();
+						matchGroup.Clear();
 					}
 				}
 			}
@@ -548,9 +548,9 @@ public class GameChallenge : MonoBehaviour {
 		de1.y = y;
 			
 		if (!isInBounds(x,y)) return;
-		if (board[x,y].go == null || l1.Contains(de1)) return;
+		if (board[x,y].go == null || matchGroup.Contains(de1)) return;
 		if (board[x,y].val == val){
-			l1.Add(de1);				
+			matchGroup.Add(de1);				
 			LeftCheck(x,y-1,val);
 			TopCheck(x-1,y,val);
 			DownCheck(x+1,y,val);
@@ -562,9 +562,9 @@ public class GameChallenge : MonoBehaviour {
 		de1.y = y;
 		
 		if (!isInBounds(x,y)) return;
-		if (board[x,y].go == null || l1.Contains(de1)) return;
+		if (board[x,y].go == null || matchGroup.Contains(de1)) return;
 		if (board[x,y].val == val){
-			l1.Add(de1);				
+			matchGroup.Add(de1);				
 			LeftCheck(x,y-1,val);
 			TopCheck(x-1,y,val);
 			RightCheck(x,y+1,val);
@@ -576,9 +576,9 @@ public class GameChallenge : MonoBehaviour {
 		de1.y = y;
 		
 		if (!isInBounds(x,y)) return;
-		if (board[x,y].go == null || l1.Contains(de1)) return;
+		if (board[x,y].go == null || matchGroup.Contains(de1)) return;
 		if (board[x,y].val == val){
-			l1.Add(de1);				
+			matchGroup.Add(de1);				
 			TopCheck(x-1,y,val);
 			RightCheck(x,y+1,val);
 			DownCheck(x+1,y,val);
@@ -590,9 +590,9 @@ public class GameChallenge : MonoBehaviour {
 		de1.y = y;
 		
 		if (!isInBounds(x,y)) return;
-		if (board[x,y].go == null || l1.Contains(de1)) return;
+		if (board[x,y].go == null || matchGroup.Contains(de1)) return;
 		if (board[x,y].val == val){
-			l1.Add(de1);				
+			matchGroup.Add(de1);				
 			LeftCheck(x,y-1,val);
 			RightCheck(x,y+1,val);
 			DownCheck(x+1,y,val);

@@ -173,7 +173,7 @@ public class GameChallenge : MonoBehaviour {
 		}
 		
 		auBackMusic.Play();
-		Global.getInstace.MovieCnt = 0;
+		Global.getInstace.MoveCnt = 0;
 		// Level is raised on every scene load, so it starts at -1 after game over to land on level
 		// 0 here.
 		Global.getInstace.Level ++;
@@ -311,10 +311,10 @@ public class GameChallenge : MonoBehaviour {
 	
 	private void AddJob(){
 		int level = GetRelativeLevel();
-		Global.getInstace.MovieCnt++;
+		Global.getInstace.MoveCnt++;
 		// Every tenth piece is a single bonus piece that clears the active row, so
 		// TempRightElem.go is cleared for Update and PlayMove to skip the right side.
-		if (Global.getInstace.MovieCnt %10 ==0 ){
+		if (Global.getInstace.MoveCnt %10 ==0 ){
 			int val = 0;
 			int row = ROW_NUMBER[level]/2-1;	
 			TempLeftElem = new BoardElem();

@@ -15,7 +15,7 @@ public class Global
 		}
 	}
 
-	public int score, Mode, MovieCnt, ChanllengeScore, CollideCnt, ActiveRow, PrevActiveRow;
+	public int score, Mode, MoveCnt, ChanllengeScore, CollideCnt, ActiveRow, PrevActiveRow;
 	// GameChallenge.Start raises the level before use, so the first game is level 0.
 	public int Level = -1;
 	public bool isExit, isAfterGameOver, isMakeMove, isUpdate, isPumpkinCollide;

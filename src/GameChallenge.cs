@@ -360,19 +360,19 @@ public class GameChallenge : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		int val = Global.getInstace.ActiveRow;
-		int valPrev = Global.getInstace.PrevActiveRow;
+		int row = Global.getInstace.ActiveRow;
+		int prevRow = Global.getInstace.PrevActiveRow;
 		int Level = GetRelativeLevel();
 		if (Global.getInstace.isUpdate){
 			Global.getInstace.isUpdate = false;
-			if (val!= valPrev){
+			if (row!= prevRow){
 				// The waiting pieces are moved only while both the old and the new active row are
 				// on the board.
-				if (val >= 0 && val < ROW_NUMBER[Level] && valPrev >= 0 && valPrev < ROW_NUMBER[Level]){
-					Vector3 pos1 = new Vector3(TempLeftElem.go.transform.position.x, CalcRowCoordinate(val), TempLeftElem.go.transform.position.z);
+				if (row >= 0 && row < ROW_NUMBER[Level] && prevRow >= 0 && prevRow < ROW_NUMBER[Level]){
+					Vector3 pos1 = new Vector3(TempLeftElem.go.transform.position.x, CalcRowCoordinate(row), TempLeftElem.go.transform.position.z);
 					TempLeftElem.go.transform.position = pos1;
 					if (TempRightElem.go != null){
-						pos1 = new Vector3(TempRightElem.go.transform.position.x, CalcRowCoordinate(val), TempRightElem.go.transform.position.z);
+						pos1 = new Vector3(TempRightElem.go.transform.position.x, CalcRowCoordinate(row), TempRightElem.go.transform.position.z);
 						TempRightElem.go.transform.position = pos1;
 					}
 				}

@@ -62,7 +62,7 @@ public class DragAndDrop : MonoBehaviour
         target.z = -1;
 
         // Casting truncates toward zero, so y of 2.7 and -0.7 give rows 2 and 0.
-        Global.getInstace.CalcRow(((int)target.y));
+        Global.getInstace.CalcRow((int)target.y);
 
         // Counts as a move only if the row never changed during the drag, even if it came back.
         if (prevRow == Global.getInstace.ActiveRow && !isRowChanged)
@@ -88,7 +88,7 @@ public class DragAndDrop : MonoBehaviour
             Vector3 target = ray.GetPoint(distance);
             target.z = -1;
 
-            Global.getInstace.CalcRow(((int)target.y));
+            Global.getInstace.CalcRow((int)target.y);
 
             if (prevRow != Global.getInstace.ActiveRow)
             {

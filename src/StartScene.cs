@@ -83,16 +83,15 @@ public class StartScene : MonoBehaviour
 				t.renderer.material.color=Color.black;
 			}
 			
-			string s=txtScore.text;
-			string[] ss=s.Split('\n');
+			string[] lines=txtScore.text.Split('\n');
 			int i=0;
 			// txtScore.text must hold at least ten newline-separated lines, each with a tab
 			// between name and score, and tScore needs ten entries, or indexing throws.
 			for (i=0;i<10;i++)
 			{
-				string[] sb=ss[i].Split('\t');
+				string[] nameAndScore=lines[i].Split('\t');
 				TextMesh textMesh = (TextMesh)tScore[i].GetComponent(typeof(TextMesh));
-				textMesh.text=(i+1).ToString()+"."+sb[0]+"     "+sb[1];
+				textMesh.text=(i+1).ToString()+"."+nameAndScore[0]+"     "+nameAndScore[1];
 		
 			}
 		}

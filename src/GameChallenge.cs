@@ -232,8 +232,8 @@ public class GameChallenge : MonoBehaviour {
 
 	private void AddRandomLeft(int pos, int Row, int Col, int Level){
 		// Each further random piece needs a draw above the level probability, so rows are shorter
-		// on higher levels; the table has five entries, hence the modulo 5.
-		if (UnityEngine.Random.Range(0.0f,1.0f) > ProbabilityLevel[Level%5])
+		// on higher levels; the level wraps around the table.
+		if (UnityEngine.Random.Range(0.0f,1.0f) > ProbabilityLevel[Level%ProbabilityLevel.Length])
 		{
 			if (Col > 0){
 				// Neighbours get the next value in the cycle, so a freshly filled row never holds
@@ -250,7 +250,7 @@ public class GameChallenge : MonoBehaviour {
 		}
 	}
 	private void AddRandomRight(int pos, int Row, int Col, int Level){
-		if (UnityEngine.Random.Range(0.0f,1.0f) > ProbabilityLevel[Level%5]){
+		if (UnityEngine.Random.Range(0.0f,1.0f) > ProbabilityLevel[Level%ProbabilityLevel.Length]){
 			if (Col < COL_NUMBER[GetRelativeLevel()]-1){
 				pos ++;
 				if (pos > PUMPKIN_NUMBER) pos = 0;
